@@ -16,7 +16,6 @@ namespace example
     {
         private static readonly Dictionary<string, MethodInfo> commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
         private static readonly List<IExtensionApplication> applications = new List<IExtensionApplication>();
-        private static List<string> queued;
         private static int printed;
 
         public static void Main()
@@ -49,8 +48,7 @@ namespace example
             groups.Clear();
             groups.Add(new AcadMenuGroup { Name = "SHENTU" });
             Application.SetSystemVariable("CMDECHO", 1);
-            queued = Application.DocumentManager.MdiActiveDocument.Queued;
-            queued.Clear();
+            Application.DocumentManager.MdiActiveDocument.Queued.Clear();
             printed = 0;
             RibbonServices.SetRibbonPaletteSet(null);
         }
@@ -68,6 +66,7 @@ namespace example
             {
                 Console.WriteLine((e.InnerException ?? e).Message);
             }
+            List<string> queued = Application.DocumentManager.MdiActiveDocument.Queued;
             for (; printed < queued.Count; printed++)
             {
                 Console.WriteLine("Queued: " + queued[printed]);
@@ -119,7 +118,7 @@ namespace example
                     if (RibbonServices.RibbonPaletteSet == null)
                     {
                         RibbonPaletteSet paletteSet = new RibbonPaletteSet();
-                        if (groups.Exists(g => string.Equals(g.Name, "SHENTU", StringComparison.OrdinalIgnoreCase)))
+                        if (groups.Exists(IsShenTu))
                         {
                             paletteSet.RibbonControl.Tabs.Add(BuildShenTuTab());
                         }
@@ -134,7 +133,7 @@ namespace example
                     }
                     return;
                 case "CUIUNLOAD":
-                    groups.RemoveAll(g => string.Equals(g.Name, "SHENTU", StringComparison.OrdinalIgnoreCase));
+                    groups.RemoveAll(IsShenTu);
                     RibbonTab tab = FindTab();
                     if (tab != null)
                     {
@@ -198,20 +197,19 @@ namespace example
             return tab;
         }
 
+        // Menu group names are matched whatever their case, as AutoCAD does.
+        private static bool IsShenTu(AcadMenuGroup group)
+        {
+            return string.Equals(group.Name, "SHENTU", StringComparison.OrdinalIgnoreCase);
+        }
+
         private static RibbonTab FindTab()
         {
             if (RibbonServices.RibbonPaletteSet == null)
             {
                 return null;
             }
-            foreach (RibbonTab tab in RibbonServices.RibbonPaletteSet.RibbonControl.Tabs)
-            {
-                if (tab.Id == "SHENTU.RBNU_0001")
-                {
-                    return tab;
-                }
-            }
-            return null;
+            return RibbonServices.RibbonPaletteSet.RibbonControl.Tabs.Find(t => t.Id == "SHENTU.RBNU_0001");
         }
     }
 }

@@ -105,13 +105,12 @@ namespace panelswitch.Tests
             Type("NETLOAD", "RIBBON", "activeshentu");
             Assert.True(Tab().IsVisible && Tab().IsActive);
 
-            Type("CUIUNLOAD", "NETLOAD", "RIBBON");
-            Queued.Clear();
-            Host.Run("activeshentu");
-            Assert.Equal(3, Queued.Count);
-            Assert.StartsWith("(command \"_.CUILOAD\"", Queued[0]);
-            Assert.StartsWith("(command \"_.CUIUNLOAD\"", Queued[1]);
-            Assert.StartsWith("(command \"_.CUILOAD\"", Queued[2]);
+            // The first string is NETLOAD's; activeshentu's three follow it.
+            Type("CUIUNLOAD", "NETLOAD", "RIBBON", "activeshentu");
+            Assert.Equal(4, Queued.Count);
+            Assert.StartsWith("(command \"_.CUILOAD\"", Queued[1]);
+            Assert.StartsWith("(command \"_.CUIUNLOAD\"", Queued[2]);
+            Assert.StartsWith("(command \"_.CUILOAD\"", Queued[3]);
         }
 
         [Fact]
