@@ -79,6 +79,12 @@ namespace panelswitch
                 
             }
 
+            // The palette set is null until the ribbon has been created, so there is no tab to show yet.
+            if(RibbonServices.RibbonPaletteSet == null)
+            {
+                return;
+            }
+
             bool bSetCreate = false;
             foreach (RibbonTab tab in RibbonServices.RibbonPaletteSet.RibbonControl.Tabs)
             {
@@ -93,9 +99,9 @@ namespace panelswitch
 
             }
 
-            // The unload and load are only queued, so this second search normally runs before they
-            // take effect and can still miss the tab.
-            if(!bSetCreate)
+            // Only a group that was loaded already is reloaded. The unload and load are only queued,
+            // so this second search normally runs before they take effect and can still miss the tab.
+            if(bHave && !bSetCreate)
             {
                 //需要重新卸载加载，防止第一次选项板没有隐藏
                 UnloadMyCui();

@@ -85,8 +85,7 @@ namespace panelswitch{
         }
 
         /// <summary>
-        /// Each call adds another Activated handler to the tab, so repeated show and hide events
-        /// stack handlers that all run the same sync.
+        /// Syncs the selector on each show and hide, and keeps one Activated handler on the tab.
         /// </summary>
         public void PaletteSetVisibleChanged(System.Object sender, System.EventArgs e)
         {
@@ -96,6 +95,7 @@ namespace panelswitch{
                 if (tab.Id == PanelSwitch.SHENTU_TAB_ID)
                 {
                     FindSwitchItem(tab);
+                    tab.Activated -= new System.EventHandler(this.ShenTuActive);
                     tab.Activated += new System.EventHandler(this.ShenTuActive);
                     break;
                 }

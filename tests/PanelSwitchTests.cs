@@ -105,12 +105,18 @@ namespace panelswitch.Tests
             Type("NETLOAD", "RIBBON", "activeshentu");
             Assert.True(Tab().IsVisible && Tab().IsActive);
 
-            // The first string is NETLOAD's; activeshentu's three follow it.
-            Type("CUIUNLOAD", "NETLOAD", "RIBBON", "activeshentu");
-            Assert.Equal(4, Queued.Count);
+            // With the group loaded but its tab missing it reloads the menu.
+            Type("RIBBON");
+            RibbonServices.RibbonPaletteSet.RibbonControl.Tabs.Clear();
+            new PanelSwitch().activeshentu();
+            Assert.Equal(2, Queued.Count);
+            Assert.StartsWith("(command \"_.CUIUNLOAD\"", Queued[0]);
             Assert.StartsWith("(command \"_.CUILOAD\"", Queued[1]);
-            Assert.StartsWith("(command \"_.CUIUNLOAD\"", Queued[2]);
-            Assert.StartsWith("(command \"_.CUILOAD\"", Queued[3]);
+
+            // Before the ribbon exists it still loads the menu.
+            Type("CUIUNLOAD");
+            new PanelSwitch().activeshentu();
+            Assert.Single(Queued);
         }
 
         [Fact]
