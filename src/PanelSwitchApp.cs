@@ -118,8 +118,7 @@ namespace panelswitch{
 
             foreach (RibbonPanel panel in tab.Panels)
             {
-                RibbonPanelSource source = panel.Source;
-                string id = source.Id;
+                string id = panel.Source.Id;
                 if (id == PanelSwitch.PANAL_ID_BEAM && panel.IsVisible)
                 {
                     findid = PanelSwitch.PANAL_SWITCH_ID_BEAM;
@@ -144,16 +143,16 @@ namespace panelswitch{
 
             // A separate second pass is needed because the selector panel can come before the tool
             // panels in tab order.
-            foreach (RibbonPanel panel2 in tab.Panels)
+            foreach (RibbonPanel panel in tab.Panels)
             {
-                RibbonPanelSource source2 = panel2.Source;
-                string id2 = source2.Id;
+                RibbonPanelSource source = panel.Source;
+                string id = source.Id;
 
-                if(id2 == PanelSwitch.PANAL_ID_SWITCH)
+                if(id == PanelSwitch.PANAL_ID_SWITCH)
                 {
                     // Assumes the selector panel's first item is a split button; any other item
                     // type makes this cast throw.
-                    RibbonSplitButton SplitBtn = (RibbonSplitButton)source2.Items[0];
+                    RibbonSplitButton SplitBtn = (RibbonSplitButton)source.Items[0];
                     foreach(RibbonItem item in SplitBtn.Items)
                     {
                         if(item.Id == findid)
